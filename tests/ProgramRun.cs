@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Text.Json;
+using System.Threading;
+using Xunit;
+
+namespace PixelPointInterface.Tests
+{
+    /// <summary>
+    /// The program started under mono as its callers start it; its output is read line by line,
+    /// never to end of stream, since a POS application it starts inherits that stream.
+    /// </summary>
+    sealed class ProgramRun : IDisposable
+    {
+        public static readonly string Root = findRoot(AppContext.BaseDirectory);
+
+        public readonly Process Process;
+
+        private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+        public ProgramRun(string delayMs, params string[] args)
+        {
+            var startInfo = new ProcessStartInfo("mono") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            startInfo.ArgumentList.Add(Path.Combine(Root, "src", "bin", "Debug", "net48", "PixelPointInterface.exe"));
+            foreach (string arg in args)
+            {
+                startInfo.ArgumentList.Add(arg);
+            }
+            if (delayMs != null)
+            {
+                startInfo.Environment["PIXELPOINT_STUB_DELAY_MS"] = delayMs;
+            }
+            Process = Process.Start(startInfo);
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Process.StandardOutput.ReadLine()) != null)
+                {
+                    lines.Add(line);
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Send(string line)
+        {
+            Process.StandardInput.WriteLine(line);
+            Process.StandardInput.Flush();
+        }
+
+        /// <summary>
+        /// The next line that starts with prefix, parsed; the lines before it are skipped.
+        /// </summary>
+        public JsonElement Read(string prefix = "{\"sequenceId\"")
+        {
+            string line;
+            do
+            {
+                Assert.True(lines.TryTake(out line, TimeSpan.FromSeconds(30)), "no line starting with " + prefix);
+            }
+            while (!line.StartsWith(prefix));
+            return JsonDocument.Parse(line).RootElement;
+        }
+
+        public void Dispose()
+        {
+            if (!Process.HasExited)
+            {
+                Process.Kill();
+            }
+        }
+
+        private static string findRoot(string directory)
+        {
+            return File.Exists(Path.Combine(directory, "PixelPointInterface.slnx")) ? directory : findRoot(Path.GetDirectoryName(directory.TrimEnd('/')));
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using Xunit;
+
+namespace PixelPointInterface.Tests
+{
+    /// <summary>
+    /// The request jobs, one program per test, answered by the COM interface stand-in.
+    /// </summary>
+    public class RequestTests
+    {
+        private const string EoiPath = "/nonexistent/PixelPointPOS.exe";
+
+        private static ProgramRun start(string delayMs = null)
+        {
+            return new ProgramRun(delayMs, EoiPath, "2");
+        }
+
+        [Fact]
+        public void OrderAnswersTheInterfacesReplyToTheXmlSent()
+        {
+            using (var run = start())
+            {
+                run.Send("{\"sequenceId\":\"1\",\"type\":\"order\",\"data\":\"<Request><RequestType>77</RequestType></Request>\"}");
+                var reply = run.Read();
+                Assert.Equal("1", reply.GetProperty("sequenceId").GetString());
+                Assert.True(reply.GetProperty("success").GetBoolean());
+                Assert.Contains("<RequestType>77</RequestType>", reply.GetProperty("data").GetString());
+            }
+        }
+
+        [Fact]
+        public void OrderThatIsNotXmlFailsWithTheErrorText()
+        {
+            using (var run = start())
+            {
+                run.Send("{\"sequenceId\":\"5\",\"type\":\"order\",\"data\":\"no xml\"}");
+                var reply = run.Read();
+                Assert.False(reply.GetProperty("success").GetBoolean());
+                Assert.Contains("XmlException", reply.GetProperty("data").GetString());
+            }
+        }
+
+        [Fact]
+        public void InfoAnswersTheSystemInfo()
+        {
+            using (var run = start())
+            {
+                run.Send("{\"sequenceId\":\"2\",\"type\":\"info\"}");
+                var reply = run.Read();
+                Assert.True(reply.GetProperty("success").GetBoolean());
+                Assert.Contains(Environment.MachineName, reply.GetProperty("data").GetString());
+            }
+        }
+
+        [Fact]
+        public void TestSendsTheFixedRequest()
+        {
+            using (var run = start())
+            {
+                run.Send("{\"sequenceId\":\"3\",\"type\":\"test\",\"data\":\"<Request><RequestType>1</RequestType></Request>\"}");
+                var reply = run.Read();
+                Assert.True(reply.GetProperty("success").GetBoolean());
+                Assert.Contains("<RequestType>33554432</RequestType>", reply.GetProperty("data").GetString());
+            }
+        }
+
+        [Theory]
+        [InlineData("{\"type\":\"exit\"}")]
+        [InlineData("{\"sequenceId\":\"4\",\"type\":\"unknown\"}")]
+        public void ExitAndUnknownTypesEndTheProcess(string request)
+        {
+            using (var run = start())
+            {
+                run.Send(request);
+                Assert.True(run.Process.WaitForExit(30000));
+                Assert.Equal(0, run.Process.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void TimeoutAnswersNoResponseAndEndsTheProcess()
+        {
+            using (var run = start("5000"))
+            {
+                run.Send("{\"sequenceId\":\"6\",\"type\":\"test\",\"timeout\":500}");
+                var reply = run.Read();
+                Assert.Equal("6", reply.GetProperty("sequenceId").GetString());
+                Assert.False(reply.GetProperty("success").GetBoolean());
+                Assert.Equal("No response from PixelPoint.", reply.GetProperty("data").GetString());
+                Assert.True(run.Process.WaitForExit(3000));
+            }
+        }
+
+        [Fact]
+        public void BadLineAnswersAnErrorAndReadingGoesOn()
+        {
+            using (var run = start())
+            {
+                run.Send("not json");
+                Assert.Contains("JsonReaderException", run.Read("{\"error\":\"Newtonsoft").GetProperty("error").GetString());
+                run.Send("{\"sequenceId\":\"7\",\"type\":\"info\"}");
+                Assert.Equal("7", run.Read().GetProperty("sequenceId").GetString());
+            }
+        }
+    }
+}
