@@ -169,7 +169,7 @@ namespace PixelPointInterface
                         process.StartInfo.Arguments = eoiStationId.ToString();
                         process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                         process.StartInfo.WorkingDirectory = directoryName;
-                        process.StartInfo.FileName = fileName;
+                        process.StartInfo.FileName = fileInfo.FullName;
 
                         process.Start();
 

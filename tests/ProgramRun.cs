@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text.Json;
@@ -15,6 +16,8 @@ namespace PixelPointInterface.Tests
     sealed class ProgramRun : IDisposable
     {
         public static readonly string Root = findRoot(AppContext.BaseDirectory);
+
+        public static readonly string PosPath = Path.Combine(Root, "stubs", "PixelPointPOS", "bin", "Debug", "net10.0", "PixelPointPOS.exe");
 
         public readonly Process Process;
 
@@ -71,9 +74,60 @@ namespace PixelPointInterface.Tests
             }
         }
 
+        /// <summary>
+        /// Ids of the running POS stand-ins whose command line is the stand-in's path and the
+        /// station id.
+        /// </summary>
+        public static List<int> PosFor(string stationId)
+        {
+            var ids = new List<int>();
+            foreach (string directory in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    string[] args = File.ReadAllText(Path.Combine(directory, "cmdline")).Split('\0');
+                    if (args.Length > 1 && args[0] == PosPath && args[1] == stationId)
+                    {
+                        ids.Add(int.Parse(Path.GetFileName(directory)));
+                    }
+                }
+                catch (IOException)
+                {
+                }
+            }
+            return ids;
+        }
+
+        public static void KillPos(string stationId)
+        {
+            foreach (int id in PosFor(stationId))
+            {
+                Process.GetProcessById(id).Kill();
+            }
+        }
+
         private static string findRoot(string directory)
         {
             return File.Exists(Path.Combine(directory, "PixelPointInterface.slnx")) ? directory : findRoot(Path.GetDirectoryName(directory.TrimEnd('/')));
+        }
+    }
+
+    /// <summary>
+    /// A POS stand-in running for one station while a test class runs, so that the program's
+    /// start finds it and waits for nothing.
+    /// </summary>
+    public sealed class PosRunning : IDisposable
+    {
+        public const string StationId = "31";
+
+        public PosRunning()
+        {
+            Process.Start(ProgramRun.PosPath, StationId);
+        }
+
+        public void Dispose()
+        {
+            ProgramRun.KillPos(StationId);
         }
     }
 }

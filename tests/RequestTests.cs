@@ -4,15 +4,13 @@ using Xunit;
 namespace PixelPointInterface.Tests
 {
     /// <summary>
-    /// The request jobs, one program per test, answered by the COM interface stand-in.
+    /// The request jobs, one program per test with the station's POS application running, answered by the COM interface stand-in.
     /// </summary>
-    public class RequestTests
+    public class RequestTests : IClassFixture<PosRunning>
     {
-        private const string EoiPath = "/nonexistent/PixelPointPOS.exe";
-
         private static ProgramRun start(string delayMs = null)
         {
-            return new ProgramRun(delayMs, EoiPath, "2");
+            return new ProgramRun(delayMs, ProgramRun.PosPath, PosRunning.StationId);
         }
 
         [Fact]
