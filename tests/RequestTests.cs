@@ -1,10 +1,12 @@
 using System;
+using System.Text.Json;
 using Xunit;
 
 namespace PixelPointInterface.Tests
 {
     /// <summary>
-    /// The request jobs, one program per test with the station's POS application running, answered by the COM interface stand-in.
+    /// The request jobs, one program per test with the station's POS application running,
+    /// answered by the COM interface stand-in.
     /// </summary>
     public class RequestTests : IClassFixture<PosRunning>
     {
@@ -13,53 +15,49 @@ namespace PixelPointInterface.Tests
             return new ProgramRun(delayMs, ProgramRun.PosPath, PosRunning.StationId);
         }
 
-        [Fact]
-        public void OrderAnswersTheInterfacesReplyToTheXmlSent()
+        /// <summary>
+        /// Sends one request to a new program and returns its reply.
+        /// </summary>
+        private static JsonElement ask(string request)
         {
             using (var run = start())
             {
-                run.Send("{\"sequenceId\":\"1\",\"type\":\"order\",\"data\":\"<Request><RequestType>77</RequestType></Request>\"}");
-                var reply = run.Read();
-                Assert.Equal("1", reply.GetProperty("sequenceId").GetString());
-                Assert.True(reply.GetProperty("success").GetBoolean());
-                Assert.Contains("<RequestType>77</RequestType>", reply.GetProperty("data").GetString());
+                run.Send(request);
+                return run.Read();
             }
+        }
+
+        [Fact]
+        public void OrderAnswersTheInterfacesReplyToTheXmlSent()
+        {
+            var reply = ask("{\"sequenceId\":\"1\",\"type\":\"order\",\"data\":\"<Request><RequestType>77</RequestType></Request>\"}");
+            Assert.Equal("1", reply.GetProperty("sequenceId").GetString());
+            Assert.True(reply.GetProperty("success").GetBoolean());
+            Assert.Contains("<RequestType>77</RequestType>", reply.GetProperty("data").GetString());
         }
 
         [Fact]
         public void OrderThatIsNotXmlFailsWithTheErrorText()
         {
-            using (var run = start())
-            {
-                run.Send("{\"sequenceId\":\"5\",\"type\":\"order\",\"data\":\"no xml\"}");
-                var reply = run.Read();
-                Assert.False(reply.GetProperty("success").GetBoolean());
-                Assert.Contains("XmlException", reply.GetProperty("data").GetString());
-            }
+            var reply = ask("{\"sequenceId\":\"5\",\"type\":\"order\",\"data\":\"no xml\"}");
+            Assert.False(reply.GetProperty("success").GetBoolean());
+            Assert.Contains("XmlException", reply.GetProperty("data").GetString());
         }
 
         [Fact]
         public void InfoAnswersTheSystemInfo()
         {
-            using (var run = start())
-            {
-                run.Send("{\"sequenceId\":\"2\",\"type\":\"info\"}");
-                var reply = run.Read();
-                Assert.True(reply.GetProperty("success").GetBoolean());
-                Assert.Contains(Environment.MachineName, reply.GetProperty("data").GetString());
-            }
+            var reply = ask("{\"sequenceId\":\"2\",\"type\":\"info\"}");
+            Assert.True(reply.GetProperty("success").GetBoolean());
+            Assert.Contains(Environment.MachineName, reply.GetProperty("data").GetString());
         }
 
         [Fact]
         public void TestSendsTheFixedRequest()
         {
-            using (var run = start())
-            {
-                run.Send("{\"sequenceId\":\"3\",\"type\":\"test\",\"data\":\"<Request><RequestType>1</RequestType></Request>\"}");
-                var reply = run.Read();
-                Assert.True(reply.GetProperty("success").GetBoolean());
-                Assert.Contains("<RequestType>33554432</RequestType>", reply.GetProperty("data").GetString());
-            }
+            var reply = ask("{\"sequenceId\":\"3\",\"type\":\"test\",\"data\":\"<Request><RequestType>1</RequestType></Request>\"}");
+            Assert.True(reply.GetProperty("success").GetBoolean());
+            Assert.Contains("<RequestType>33554432</RequestType>", reply.GetProperty("data").GetString());
         }
 
         [Theory]
