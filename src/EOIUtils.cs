@@ -87,14 +87,14 @@ namespace PixelPointInterface
         /// <summary>
         /// A process counts as this station's only if some argument equals the station id exactly.
         /// When killEoi is set, the first match is killed and false is returned, so the caller
-        /// starts a fresh one.
+        /// starts a fresh one; when the kill fails, true is returned, so none is started beside it.
         /// </summary>
         private static Boolean isEOIRunning(FileInfo fileInfo, int eoiStationId, Boolean killEoi)
         {
             string directoryName = fileInfo.DirectoryName;
             string fileName = fileInfo.Name;
             // Process names carry no extension, so "PixelPointPOS.exe" becomes "PixelPointPOS".
-            string processName = fileInfo.Name.Replace(fileInfo.Extension, ""); // pixelpointpos
+            string processName = Path.GetFileNameWithoutExtension(fileInfo.Name); // pixelpointpos
 
             foreach (Process process in Process.GetProcessesByName(processName))
             {
@@ -117,6 +117,7 @@ namespace PixelPointInterface
                             {
                                 // permission issue
                                 Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new Error(e.ToString())));
+                                return true;
                             }
 
                             return false;

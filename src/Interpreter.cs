@@ -21,7 +21,8 @@ namespace PixelPointInterface
         private static void route(Request request, RouteCallback callback)
         {
             // timeout handler
-            Boolean timedout = false;
+            // Set by whichever of the timer or the route reports first; the other then writes nothing.
+            int reported = 0;
             int timeout = DEFAULT_TIMEOUT;
 
             // Zero or a negative value keeps the 40-second default.
@@ -36,7 +37,11 @@ namespace PixelPointInterface
 
             timer.Elapsed += (sender, e) =>
             {
-                timedout = true; // possibly a race condition, but we do not care
+                if (System.Threading.Interlocked.Exchange(ref reported, 1) == 1)
+                {
+                    return;
+                }
+
                 callback.Invoke("No response from PixelPoint.");
 
                 // Exits even if the route call is still blocked, which also ends input reading.
@@ -44,7 +49,7 @@ namespace PixelPointInterface
             };
 
             RouteCallback timeoutCallback = (error, data) => {
-                if(!timedout) // because race condition we could get here after timeout was called
+                if(System.Threading.Interlocked.Exchange(ref reported, 1) == 0) // the timer has not reported
                 {
                     timer.Stop(); // kill the timer because we're done with it
                     callback.Invoke(error, data);
