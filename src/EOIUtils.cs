@@ -91,8 +91,6 @@ namespace PixelPointInterface
         /// </summary>
         private static Boolean isEOIRunning(FileInfo fileInfo, int eoiStationId, Boolean killEoi)
         {
-            string directoryName = fileInfo.DirectoryName;
-            string fileName = fileInfo.Name;
             // Process names carry no extension, so "PixelPointPOS.exe" becomes "PixelPointPOS".
             string processName = Path.GetFileNameWithoutExtension(fileInfo.Name); // pixelpointpos
 
@@ -104,7 +102,7 @@ namespace PixelPointInterface
                 {
                     if(args[i] == eoiStationId.ToString())
                     {
-                        if (killEoi == true)
+                        if (killEoi)
                         {
                             Console.WriteLine("{\"info\":\"Kill EOI requested. EOI(" + process.Id + ") will be killed.\"}");
 
@@ -143,14 +141,13 @@ namespace PixelPointInterface
                 {
                     fileInfo = new FileInfo(eoiPath);
                 }
-                catch (Exception _)
+                catch (Exception)
                 {
                     Console.WriteLine("{\"info\":\"eoiPath (" + eoiPath + ") could not be parsed. Using default.\"}");
                     fileInfo = new FileInfo(@"C:\pixelpos\PixelPointPOS.exe");
                 }
 
                 string directoryName = fileInfo.DirectoryName;
-                string fileName = fileInfo.Name;
 
                 // Two passes: the first may kill or start the terminal application, the second
                 // checks that it came up and starts it again if not.

@@ -107,7 +107,7 @@ namespace PixelPointInterface
             }
             catch (Exception e)
             {
-                Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new Error(e.ToString())));
+                Console.WriteLine(JsonConvert.SerializeObject(new Error(e.ToString())));
             }
         }
 
