@@ -68,7 +68,8 @@ namespace PixelPointInterface.Tests
             using (var run = start())
             {
                 run.Send(request);
-                Assert.True(run.Process.WaitForExit(30000));
+                // Under Mono, an exit just as its timer thread starts can take about 40 s.
+                Assert.True(run.Process.WaitForExit(60000));
                 Assert.Equal(0, run.Process.ExitCode);
             }
         }
